@@ -9,6 +9,13 @@ using System.Collections.Generic;
 /// retry popup.
 /// </summary>
 public class HttpClient : MonoBehaviour {
+    public static class REQUEST_TYPE {
+        public const string GET = "GET";
+        public const string POST = "POST";
+        public const string PUT = "PUT";
+        public const string DELETE = "DELETE";
+    }
+
     public string baseUrl = string.Empty;
     public float waitTimeForTest;
 

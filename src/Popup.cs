@@ -4,6 +4,8 @@ using UnityEngine.Networking;
 using SimpleJSON;
 using UnityEngine.SceneManagement;
 
+public delegate void PopupButtonAction();
+
 public class PopupObj
 {
     public enum Status

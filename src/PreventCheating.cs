@@ -31,9 +31,9 @@ public class PreventCheating : MonoBehaviour {
         System.DateTime timeNow = System.DateTime.Now;
         // DateTime.Parse throws if the stored time string is missing or malformed.
         System.DateTime timeTo = System.DateTime.Parse(strTime).ToLocalTime();
-        timeTo.AddSeconds(5 * 60);
+        timeTo = timeTo.AddSeconds(5 * 60);
 
-        if (System.DateTime.Compare(timeNow, timeTo) > 1) {
+        if (System.DateTime.Compare(timeNow, timeTo) > 0) {
             PlayerPrefs.DeleteKey("CUS::" + type + ":" + user_id);
             callback();
             return;

@@ -28,7 +28,7 @@ public class Testing : MonoBehaviour
     public string accessToken = string.Empty;
     public string uid = string.Empty;
 
-    private string api_url = "https://api.game.example";
+    public string api_url = "https://api.game.example";
 
     private void Awake()
     {
