@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -31,7 +32,7 @@ public class Shoot : MonoBehaviour {
             HttpClentRequest request = new HttpClentRequest();
             request.type = HttpClient.REQUEST_TYPE.PUT;
             request.url = "/fields/" + app.fieldAttack.fieldKey + "/attacks";
-            request.query = new System.Collections.Generic.Dictionary<string, string>();
+            request.query = new Dictionary<string, string>();
             request.query.Add("hit", isGoal ? "true" : "false");
 
             app.GetComponent<HttpClient>().Request(request, (long code, string data) => {
