@@ -5,7 +5,7 @@ using System.Text;
 using System.Collections.Generic;
 
 /// <summary>
-/// Each request runs in its own coroutine. Only the most recently started request is kept for the
+/// Each request runs in its own coroutine. Only the most recently failed request is kept for the
 /// retry popup.
 /// </summary>
 public class HttpClient : MonoBehaviour {
@@ -39,10 +39,6 @@ public class HttpClient : MonoBehaviour {
         HttpClentRequest request,
         HttpClentResponseEvent eventResponse
     ) {
-        // Stored before sending, so Retry replays this exact request with the same callback.
-        lastRequest = request;
-        lastEventResponse = eventResponse;
-
         if (UIMenager.share.httpLoadingIndicator != null) {
             UIMenager.share.httpLoadingIndicator.SetActive(true);
         }
@@ -117,6 +113,10 @@ public class HttpClient : MonoBehaviour {
                     }
 
                     if (request.canRetry) {
+                        // Stored on failure, so Retry replays this exact request with the same callback.
+                        lastRequest = request;
+                        lastEventResponse = eventResponse;
+                        www.Dispose();
                         PopupRetry();
                         yield break;
                     }
@@ -135,6 +135,7 @@ public class HttpClient : MonoBehaviour {
             if (eventResponse != null) {
                 eventResponse(statusCode, data);
             }
+            www.Dispose();
         }
 
         if (UIMenager.share.httpLoadingIndicator != null) {

@@ -57,6 +57,7 @@ public class Localization : MonoBehaviour {
             UnityEngine.Networking.UnityWebRequest www = UnityEngine.Networking.UnityWebRequest.Get(filePath);
             yield return www.SendWebRequest();
             dataAsJson = www.downloadHandler.text;
+            www.Dispose();
         } else if (System.IO.File.Exists(filePath)) {
             dataAsJson = System.IO.File.ReadAllText(filePath);
         }
@@ -78,9 +79,8 @@ public class Localization : MonoBehaviour {
             LocalizationData loadedData = JsonUtility.FromJson<LocalizationData>(dataAsJson);
 
             for (int i = 0; i < loadedData.items.Length; i++) {
-                // Dictionary.Add throws on a duplicate key. That ends the load before isReady is
-                // set.
-                localizedText.Add(loadedData.items[i].key, loadedData.items[i].value);
+                // A repeated key keeps its last value.
+                localizedText[loadedData.items[i].key] = loadedData.items[i].value;
             }
 
             Debug.Log("Localization Manager : Data loaded, dictionary contains: " + localizedText.Count + " entries");

@@ -98,18 +98,24 @@ public class Popup : MonoBehaviour
             buttonTextFull.text = init.buttonTextFull;
         }
 
-        // Only an unknown or null position hides the coin icons. A named position switches one
-        // icon on and leaves the other two as they were.
+        // A named position shows that one coin icon and hides the other two. An unknown or null
+        // position hides all three.
         switch(init.coins_icon_position)
         {
             case "FULL":
                 coinsButtonFull.SetActive(true);
+                coinsButtonLeft.SetActive(false);
+                coinsButtonRight.SetActive(false);
                 break;
             case "LEFT":
                 coinsButtonLeft.SetActive(true);
+                coinsButtonRight.SetActive(false);
+                coinsButtonFull.SetActive(false);
                 break;
             case "RIGHT":
                 coinsButtonRight.SetActive(true);
+                coinsButtonLeft.SetActive(false);
+                coinsButtonFull.SetActive(false);
                 break;
             default:
                 coinsButtonLeft.SetActive(false);

@@ -225,27 +225,28 @@ public class UIMenager : MonoBehaviour
                 case -18:
                 case -17:
                 case -16:
-                    value = (d * 1000000000000000).ToString();
+                    value = (d * 1000000000000000000).ToString();
                     sign = "a";
                     break;
                 case -21:
                 case -20:
                 case -19:
-                    value = (d * 1000000000000000).ToString();
+                    value = (d * 1e21).ToString();
                     sign = "z";
                     break;
                 default:
-                    value = (d * 1000000000000000).ToString();
+                    value = (d * 1e24).ToString();
                     sign = "y";
                     break;
             }
         }
 
         // The result is truncated, not rounded. 1999 becomes "1.999" and then "1.99". When the
-        // fourth character is the dot, as in "123.456", only "123" is kept.
+        // fourth character is the decimal separator, as in "123.456", only "123" is kept.
+        string separator = System.Globalization.NumberFormatInfo.CurrentInfo.NumberDecimalSeparator;
         if (value.Length > 3)
         {
-            if(value.Contains(".") && value[3] != '.')
+            if(value.Contains(separator) && value[3] != separator[0])
             {
                 value = value.Substring(0, 4);
             }

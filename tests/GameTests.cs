@@ -68,10 +68,12 @@ public class GameTests
     {
         Game.Start(true);
         int left = 0, right = 0;
-        Popup.share.Open(new PopupObj { buttonTextLeft = "L", buttonTextRight = "R", actionButtonLeft = () => left++ });
+        Popup.share.Open(new PopupObj { buttonTextLeft = "L", buttonTextRight = "R", coins_icon_position = "LEFT", actionButtonLeft = () => left++ });
         Game.Click("TwoButtons/Left");
-        Popup.share.Open(new PopupObj { buttonTextLeft = "L2", buttonTextRight = "R2", actionButtonRight = () => right++ });
+        Popup.share.Open(new PopupObj { buttonTextLeft = "L2", buttonTextRight = "R2", coins_icon_position = "RIGHT", actionButtonRight = () => right++ });
         Assert.Equal("R2", Game.Text("TwoButtons/Right/Text"));
+        Assert.False(Game.Shown("TwoButtons/Left/Coins"));
+        Assert.True(Game.Shown("TwoButtons/Right/Coins"));
         Game.Click("TwoButtons/Left");
         Game.Click("TwoButtons/Right");
         Assert.Equal(1, left);

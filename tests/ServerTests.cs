@@ -92,6 +92,9 @@ public class ServerTests
         Assert.Equal("AGAIN", Game.Text("TwoButtons/Right/Text"));
 
         Server.Start(port);
+        // A request started later and done doesn't take the failed one's place.
+        App.share.GetComponent<HttpClient>().Request(new HttpClentRequest { type = "GET", url = "/users/me" }, null);
+        Scene.Run();
         Game.Click("TwoButtons/Right");
         Assert.False(Popup.share.IsOpen);
         Assert.True(Game.Shown("Testing/UI/Options"));

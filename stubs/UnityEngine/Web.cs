@@ -72,6 +72,11 @@ namespace UnityEngine.Networking
             message.Headers.TryAddWithoutValidation(name, value);
         }
 
+        public void Dispose()
+        {
+            message.Dispose();
+        }
+
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             return new UnityWebRequestAsyncOperation(Send());
