@@ -45,7 +45,7 @@ public class HttpClient : MonoBehaviour {
 
         UnityWebRequest www = null;
         string type = request.type.ToUpper();
-        string url = baseUrl + string.Empty + request.url;
+        string url = baseUrl + request.url;
         string queryPath = string.Empty;
 
         // Keys and values are escaped. The first pair gets "?" and the rest "&", e.g. a=1 and b=2

@@ -256,6 +256,6 @@ public class UIMenager : MonoBehaviour
             }
         }
 
-        return value + string.Empty + sign;
+        return value + sign;
     }
 }
