@@ -73,8 +73,8 @@ public class HttpClient : MonoBehaviour {
 
         } else if (type == "PUT") {
             // UnityWebRequest.Put needs a body, so a fixed placeholder body is sent.
-            byte[] myData = System.Text.Encoding.UTF8.GetBytes("Unity request");
-            www = UnityWebRequest.Put(url, myData);
+            byte[] body = Encoding.UTF8.GetBytes("Unity request");
+            www = UnityWebRequest.Put(url, body);
         }
 
         if (www != null) {

@@ -129,10 +129,10 @@ public class UIMenager : MonoBehaviour
         string sign = string.Empty;
         // The floor of Log10 is the decade, and each suffix covers three decades. For example,
         // 56200 gives 4.75, which floors to 4 and selects "k".
-        double tmp = Math.Log10(Math.Abs(d));
+        double log10 = Math.Log10(Math.Abs(d));
         if (Math.Abs(d) >= 1)
         {
-            switch ((int)Math.Floor(tmp))
+            switch ((int)Math.Floor(log10))
             {
                 case 0:
                 case 1:
@@ -190,7 +190,7 @@ public class UIMenager : MonoBehaviour
         }
         else if (Math.Abs(d) > 0)
         {
-            switch ((int)Math.Floor(tmp))
+            switch ((int)Math.Floor(log10))
             {
                 case -3:
                 case -2:
