@@ -212,10 +212,6 @@ public class Testing : MonoBehaviour
         httpClient.Request(request, (long code, string data) =>
         {
             Debug.Log(code + ", data: " + data);
-            if (code == 200)
-            {
-            }
-
             if (code == 202)
             {
                 testPageOptions.SetActive(false);
