@@ -35,7 +35,7 @@ public class Localization : MonoBehaviour {
     }
 
     // Load data
-    public System.Collections.IEnumerator LoadLocalizedText(string language, bool fallback = false) {
+    public IEnumerator LoadLocalizedText(string language, bool fallback = false) {
 
         string fileName = language + ".json";
 
